@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+
+using KitchenCBR;
+using NUnit.Framework;
+using Newtonsoft.Json;
+
+namespace Tests
+{
+    [TestFixture]
+    class TestSolution
+    {
+        [Test]
+        public void TestConstructor()
+        {
+            var guid = Guid.NewGuid().ToString(); 
+
+            // Shape comes only from the constructor; the remaining members are plain settable
+            // metadata.
+            var solution = new Solution(KitchenShape.LShape)
+            {
+                Guid = guid,
+                Manufacturer = "Test",
+                Country = "Norway",
+                Year = 2019,
+                Edges = new List<Edge>
+                {
+                    new Edge(),
+                    new Edge()
+                },
+                Utility = 0.5
+            };
+
+            Assert.AreEqual(KitchenShape.LShape, solution.Shape);
+            Assert.AreEqual(guid, solution.Guid);
+            Assert.AreEqual("Test", solution.Manufacturer);
+            Assert.AreEqual("Norway", solution.Country);
+            Assert.AreEqual(2019, solution.Year);
+            Assert.AreEqual(2, solution.Edges.Count);
+            Assert.AreEqual(0.5, solution.Utility);
+        }
+
+        [Test]
+        public void TestGetWorkCenters()
+        {
+            // Sink, dishwasher and stove are recognised by ApplianceType: Major,
+            // SecondaryWorkCenter, and either WallCabinet or PrimaryWorkCenter for the stove
+            // position.
+            var solution = new Solution(KitchenShape.IShape)
+            {
+                Edges = new List<Edge>()
+            };
+
+            var wall = new Edge(0, 0, 0)
+            {
+                Appliances = new List<Appliance>(),
+                Angle = 0
+            };
+
+            solution.Edges.Add(wall);
+
+            var sink = new Appliance
+            {
+                Type = ApplianceType.Major,
+                XPos = 100,
+                Width = 600,
+                Depth = 500
+            };
+
+            var diswasher = new Appliance
+            {
+                Type = ApplianceType.SecondaryWorkCenter,
+                XPos = 1400,
+                Width = 600,
+                Depth = 500
+            };
+
+            var hood = new Appliance
+            {
+                Type = ApplianceType.WallCabinet,
+                XPos = 3000,
+                Width = 600,
+                Depth = 500
+            };
+
+            var stove = new Appliance
+            {
+                Type = ApplianceType.PrimaryWorkCenter,
+                XPos = 3000,
+                Width = 600,
+                Depth = 500
+            };
+
+            wall.Appliances.Add(sink);
+            wall.Appliances.Add(diswasher);
+            wall.Appliances.Add(hood);
+
+            // Three positions come back only when all three roles are present; removing any one
+            // yields null, not a shorter list.
+            var result = solution.GetWorkcenterPositions();
+            Assert.AreEqual(3, result.Count);
+
+            wall.Appliances.Remove(sink);
+            result = solution.GetWorkcenterPositions();
+            Assert.IsNull(result);
+
+            wall.Appliances.Add(sink);
+            wall.Appliances.Remove(diswasher);
+            result = solution.GetWorkcenterPositions();
+            Assert.IsNull(result);
+
+            wall.Appliances.Add(diswasher);
+            wall.Appliances.Remove(hood);
+            result = solution.GetWorkcenterPositions();
+            Assert.IsNull(result);
+
+            // After the WallCabinet is removed, a PrimaryWorkCenter appliance fills the stove role
+            // and restores a full result.
+            wall.Appliances.Add(stove);
+            result = solution.GetWorkcenterPositions();
+            Assert.AreEqual(3, result.Count);
+        }
+
+        [Test]
+        public void TestGetWorkCenterInvalidState()
+        {
+            // Null Edges, a null edge, an edge with no appliance list, or a null appliance each
+            // make the lookup return null instead of throwing.
+            var solution = new Solution(KitchenShape.IShape);
+            Assert.IsNull(solution.GetWorkcenterPositions());
+
+            solution.Edges = new List<Edge>
+            {
+                null
+            };
+            Assert.IsNull(solution.GetWorkcenterPositions());
+
+            solution.Edges[0] = new Edge();
+            Assert.IsNull(solution.GetWorkcenterPositions());
+
+            solution.Edges[0].Appliances = new List<Appliance>
+            {
+                null
+            };
+            Assert.IsNull(solution.GetWorkcenterPositions());
+        }
+    }
+}
