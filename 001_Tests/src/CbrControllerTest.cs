@@ -160,7 +160,7 @@ namespace Tests
         {
             //Test retrieve
             Problem problem = new Problem();
-            problem.Shape = KitchenShape.Unknown;
+            problem.Shape = KitchenShape.ONE_WALL;
             problem.Walls = new List<Wall>();
             // A single wall with the kitchen shape left Unknown. This checks that retrieval
             // accepts a minimal problem rather than ranking actual matches.

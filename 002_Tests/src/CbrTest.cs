@@ -32,7 +32,7 @@ namespace Tests
             // against stored one-wall designs.
             var problem = new Problem()
             {
-                Shape = KitchenShape.OneWallLinear,
+                Shape = KitchenShape.ONE_WALL,
                 Walls = new List<Wall>()
                 {
                     new Wall(0, 0, 4000, 2400)

@@ -69,7 +69,7 @@ namespace Tests
             {
                 var guid = System.Guid.NewGuid().ToString();
                 guids.Add(guid);
-                Solution s = new Solution(KitchenShape.DOUBLE_L_SHAPE) { Guid = guid };
+                Solution s = new Solution(KitchenShape.TWO_WALL) { Guid = guid };
 
                 tasks[i] = caseBase.StoreAsync(s);
             }
@@ -116,7 +116,7 @@ namespace Tests
         public async Task TestGetSolutionAsync()
         {
             string guid = System.Guid.NewGuid().ToString();
-            await caseBase.StoreAsync(new Solution(KitchenShape.I_SHAPE) { Guid = guid });
+            await caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid });
             var s = await caseBase.GetSolutionAsync(guid);
             Assert.AreEqual(guid, s.Guid);
             await caseBase.DeleteAsync(guid);
@@ -129,7 +129,7 @@ namespace Tests
 
             List<string> guids = new List<string>();
 
-            // Shapes are split 4 I, 3 U, 2 G, 1 L and no DOUBLE_L, which gives the expected count
+            // Shapes are split 4 ONE_WALL, 3 U, 2 G, 1 L and no TWO_WALL, which gives the expected count
             // for each FindAllAsync below.
             for (int i = 0; i < 10; i++)
             {
@@ -137,30 +137,30 @@ namespace Tests
                 guids.Add(guid);
                 if (i < 4)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.I_SHAPE) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid }));
                 }
                 else if (i < 7)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.U_SHAPE) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.U) { Guid = guid }));
                 }
                 else if (i < 9)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.G_SHAPE) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.G) { Guid = guid }));
                 }
                 else
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.L_SHAPE) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.L) { Guid = guid }));
                 }
             }
             await Task.WhenAll(tasks);
 
             // Reading .Result blocks, but the stores were all awaited above, so the query sees all
             // ten documents.
-            Assert.AreEqual(4, caseBase.FindAllAsync(s => s.Shape == KitchenShape.I_SHAPE).Result.Count);
-            Assert.AreEqual(3, caseBase.FindAllAsync(s => s.Shape == KitchenShape.U_SHAPE).Result.Count);
-            Assert.AreEqual(2, caseBase.FindAllAsync(s => s.Shape == KitchenShape.G_SHAPE).Result.Count);
-            Assert.AreEqual(1, caseBase.FindAllAsync(s => s.Shape == KitchenShape.L_SHAPE).Result.Count);
-            Assert.AreEqual(0, caseBase.FindAllAsync(s => s.Shape == KitchenShape.DOUBLE_L_SHAPE).Result.Count);
+            Assert.AreEqual(4, caseBase.FindAllAsync(s => s.Shape == KitchenShape.ONE_WALL).Result.Count);
+            Assert.AreEqual(3, caseBase.FindAllAsync(s => s.Shape == KitchenShape.U).Result.Count);
+            Assert.AreEqual(2, caseBase.FindAllAsync(s => s.Shape == KitchenShape.G).Result.Count);
+            Assert.AreEqual(1, caseBase.FindAllAsync(s => s.Shape == KitchenShape.L).Result.Count);
+            Assert.AreEqual(0, caseBase.FindAllAsync(s => s.Shape == KitchenShape.TWO_WALL).Result.Count);
 
             tasks.Clear();
             foreach (string guid in guids)

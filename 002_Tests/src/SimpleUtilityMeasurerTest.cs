@@ -25,13 +25,13 @@ namespace Tests
         public void TestEvaluateKitchenLine()
         {
             // Arrange - Initialize a kitchen with a standard layout with perfect measurements
-            Appliance sink = new Appliance() { Width = 600.0d, Type = ApplianceType.SINK };
+            Appliance sink = new Appliance() { Width = 600.0d, Type = ApplianceType.Sink };
             // Each appliance is 600 mm wide; ComputeWidth uses them to set the edge width.
-            Appliance fridge = new Appliance() { Width = 600.0d, Type = ApplianceType.FRIDGE };
-            Appliance stove = new Appliance() { Width = 600.0d, Type = ApplianceType.OVEN };
+            Appliance fridge = new Appliance() { Width = 600.0d, Type = ApplianceType.Refrigerator };
+            Appliance stove = new Appliance() { Width = 600.0d, Type = ApplianceType.Oven };
             Edge edge = new Edge() { Appliances = new List<Appliance>() { sink, fridge, stove } };
             edge.Width = edge.ComputeWidth();
-            Solution solution = new Solution(KitchenShape.I_SHAPE) { Edges = new List<Edge>() { edge } };
+            Solution solution = new Solution(KitchenShape.ONE_WALL) { Edges = new List<Edge>() { edge } };
 
             
             // Case 1 - Perfectly linear keep all workcenters on same line
@@ -138,10 +138,10 @@ namespace Tests
             {
                 new PointF(0.0f, 0.0f),
                 new PointF(2972.0f, 0.0f),
-                new PointF(2972.0f, 2701.0f)
+                new PointF(2972.0f, 3000.0f)
             };
 
-            // Sides of 2972, 2701 and about 4016 break every check and score 0.
+            // Sides of 2972, 3000 and about 4223 break every check and score 0.
             Assert.AreEqual(0, measurer.EvaluateKitchenTriangle(points, false));
 
             // Geq
@@ -173,6 +173,40 @@ namespace Tests
             };
 
             Assert.AreEqual(0.25, measurer.EvaluateKitchenTriangle(points, false));
+        }
+
+        [Test]
+        public void TestMeasureLShape()
+        {
+            // Two walls at 0 and 90 degrees, and an L solution whose work centers form a good
+            // triangle: fridge (1800, 600), sink (600, 600), cooker top (-600, 1200).
+            var problem = new Problem()
+            {
+                Shape = KitchenShape.L,
+                Walls = new List<Wall>() { new Wall(0, 0, 4000, 2400), new Wall(0, 0, 3000, 2400) { Angle = 90 } }
+            };
+            var edge1 = new Edge(0, 0, 0)
+            {
+                Parts = new List<Part>() { new Part(0, 0, 2400, 900, 600) },
+                Appliances = new List<Appliance>()
+                {
+                    new Appliance() { Type = ApplianceType.Sink, XPos = 300, Width = 600, Depth = 600 },
+                    new Appliance() { Type = ApplianceType.Refrigerator, XPos = 1500, Width = 600, Depth = 600 }
+                }
+            };
+            var edge2 = new Edge(0, 0, 90)
+            {
+                Parts = new List<Part>() { new Part(0, 0, 1800, 900, 600) },
+                Appliances = new List<Appliance>() { new Appliance() { Type = ApplianceType.CookerTop, XPos = 900, Width = 600, Depth = 600 } }
+            };
+            var solution = new Solution(KitchenShape.L) { Edges = new List<Edge>() { edge1, edge2 } };
+
+            // Triangle score 1; each edge covers 22.5 % of its wall: 0.5 * (0.225 + 1).
+            Assert.AreEqual(0.6125, measurer.Measure(problem, solution), 1e-9);
+
+            // Edges 92 degrees apart miss the walls' 90 by more than the one-degree tolerance.
+            edge2.Angle = 92;
+            Assert.AreEqual(0, measurer.Measure(problem, solution));
         }
     }
 }

@@ -31,14 +31,14 @@ namespace Tests
                 Depth = 100.0d,
                 Height = 100.0d,
                 Width = 100.0d,
-                Type = ApplianceType.DISHWASHER
+                Type = ApplianceType.Dishwasher
             };
             Assert.AreEqual(500, appliance.XPos);
             Assert.AreEqual(600, appliance.YPos);
             Assert.AreEqual(100, appliance.Depth);
             Assert.AreEqual(100, appliance.Height);
             Assert.AreEqual(100, appliance.Width);
-            Assert.AreEqual(ApplianceType.DISHWASHER, appliance.Type);
+            Assert.AreEqual(ApplianceType.Dishwasher, appliance.Type);
 
             // Each setter throws on a negative value, so zero is the lowest value allowed.
             Assert.Throws<ArgumentException>(() => { appliance.XPos = -50.0d; });

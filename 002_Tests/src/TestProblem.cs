@@ -20,13 +20,13 @@ namespace Tests
             // Checks that each setter stores its value; Walls keeps the same list reference.
             Problem problem = new Problem()
             {
-                Shape = KitchenShape.UShape,
+                Shape = KitchenShape.U,
                 Walls = walls,
                 WantsBar = true,
                 WantsIsland = true
             };
 
-            Assert.AreEqual(KitchenShape.UShape, problem.Shape);
+            Assert.AreEqual(KitchenShape.U, problem.Shape);
             Assert.AreEqual(walls, problem.Walls);
             Assert.IsTrue(problem.WantsBar);
             Assert.IsTrue(problem.WantsIsland);

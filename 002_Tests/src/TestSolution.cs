@@ -17,7 +17,7 @@ namespace Tests
 
             // Shape comes only from the constructor; the remaining members are plain settable
             // metadata.
-            var solution = new Solution(KitchenShape.LShape)
+            var solution = new Solution(KitchenShape.L)
             {
                 Guid = guid,
                 Manufacturer = "Test",
@@ -31,7 +31,7 @@ namespace Tests
                 Utility = 0.5
             };
 
-            Assert.AreEqual(KitchenShape.LShape, solution.Shape);
+            Assert.AreEqual(KitchenShape.L, solution.Shape);
             Assert.AreEqual(guid, solution.Guid);
             Assert.AreEqual("Test", solution.Manufacturer);
             Assert.AreEqual("Norway", solution.Country);
@@ -43,10 +43,9 @@ namespace Tests
         [Test]
         public void TestGetWorkCenters()
         {
-            // Sink, dishwasher and stove are recognised by ApplianceType: Major,
-            // SecondaryWorkCenter, and either WallCabinet or PrimaryWorkCenter for the stove
-            // position.
-            var solution = new Solution(KitchenShape.IShape)
+            // Sink, refrigerator and stove are recognised by ApplianceType: Sink, Refrigerator,
+            // and either CookerTop or Oven for the stove position.
+            var solution = new Solution(KitchenShape.ONE_WALL)
             {
                 Edges = new List<Edge>()
             };
@@ -61,7 +60,7 @@ namespace Tests
 
             var sink = new Appliance
             {
-                Type = ApplianceType.Major,
+                Type = ApplianceType.Sink,
                 XPos = 100,
                 Width = 600,
                 Depth = 500
@@ -69,7 +68,7 @@ namespace Tests
 
             var diswasher = new Appliance
             {
-                Type = ApplianceType.SecondaryWorkCenter,
+                Type = ApplianceType.Refrigerator,
                 XPos = 1400,
                 Width = 600,
                 Depth = 500
@@ -77,7 +76,7 @@ namespace Tests
 
             var hood = new Appliance
             {
-                Type = ApplianceType.WallCabinet,
+                Type = ApplianceType.CookerTop,
                 XPos = 3000,
                 Width = 600,
                 Depth = 500
@@ -85,7 +84,7 @@ namespace Tests
 
             var stove = new Appliance
             {
-                Type = ApplianceType.PrimaryWorkCenter,
+                Type = ApplianceType.Oven,
                 XPos = 3000,
                 Width = 600,
                 Depth = 500
@@ -114,7 +113,7 @@ namespace Tests
             result = solution.GetWorkcenterPositions();
             Assert.IsNull(result);
 
-            // After the WallCabinet is removed, a PrimaryWorkCenter appliance fills the stove role
+            // After the CookerTop is removed, an Oven appliance fills the stove role
             // and restores a full result.
             wall.Appliances.Add(stove);
             result = solution.GetWorkcenterPositions();
@@ -126,7 +125,7 @@ namespace Tests
         {
             // Null Edges, a null edge, an edge with no appliance list, or a null appliance each
             // make the lookup return null instead of throwing.
-            var solution = new Solution(KitchenShape.IShape);
+            var solution = new Solution(KitchenShape.ONE_WALL);
             Assert.IsNull(solution.GetWorkcenterPositions());
 
             solution.Edges = new List<Edge>

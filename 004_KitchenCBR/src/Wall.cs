@@ -136,14 +136,16 @@ namespace KitchenCBR
         }
 
         /// <summary>
-        /// The blocked region lies inside the wall rectangle, so Xor here gives the wall minus the
-        /// blocked area.
+        /// The blocked region lies inside the wall rectangle, so Xor with each of its scan
+        /// rectangles gives the wall minus the blocked area (libgdiplus drops rectangles when one
+        /// Xor is given a region of several).
         /// </summary>
         public Region GetAvailableRegion()
         {
             Region availableSpace = new Region(new RectangleF(0, 0, (float) Width, (float) Height));
 
-            availableSpace.Xor(GetBlockedRegion());
+            foreach (RectangleF r in GetBlockedRegion().GetRegionScans(new System.Drawing.Drawing2D.Matrix()))
+                availableSpace.Xor(r);
 
             return availableSpace;
         }

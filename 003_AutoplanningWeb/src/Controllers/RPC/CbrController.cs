@@ -64,7 +64,7 @@ namespace Autoplanning.Web.Controllers.RPC
                     if (problem.Walls.Count != 2)
                         return BadRequest($"Please give exactly two walls when searching for a {KitchenShape.L.ToString()} design.");
                     break;
-                case KitchenShape.URSPRUNG:
+                case KitchenShape.U:
                 case KitchenShape.G:
                     break;
                 default:
