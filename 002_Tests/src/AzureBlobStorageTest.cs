@@ -24,7 +24,7 @@ namespace Tests
         {
             storage =
                 new AzureBlobStorage(
-                    "DefaultEndpointsProtocol=https;AccountName=samplestorage;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net");
+                    "UseDevelopmentStorage=true");
         }
 
         [Test]
@@ -34,10 +34,9 @@ namespace Tests
             var ms = new MemoryStream();
             try
             {
-                // Files are read from the resources folder next to the test binaries. The
-                // backslash separator ties the paths to Windows.
+                // Files are read from the resources folder next to the test binaries.
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.jpg",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.jpg"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     // Rewinds the file explicitly so the copy always starts from the first byte.
@@ -76,7 +75,7 @@ namespace Tests
             try
             {
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.jpg",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.jpg"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
@@ -110,7 +109,7 @@ namespace Tests
             try
             {
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.jpg",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.jpg"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
@@ -129,6 +128,7 @@ namespace Tests
                         // hashing. Without this, hash1 would cover zero bytes.
                         fs.Seek(0, SeekOrigin.Begin);
                         var hash1 = md5.ComputeHash(fs);
+                        task.Result.Seek(0, SeekOrigin.Begin);
                         var hash2 = md5.ComputeHash(task.Result);
                         // Equal MD5 digests show the round trip kept the content byte for byte.
                         Assert.AreEqual(hash1, hash2, "Downloaded and uploaded image does not match");
@@ -157,7 +157,7 @@ namespace Tests
             try
             {
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.drw",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.drw"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
@@ -188,7 +188,7 @@ namespace Tests
             try
             {
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.drw",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.drw"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var ms = new MemoryStream();
@@ -221,7 +221,7 @@ namespace Tests
             try
             {
                 using (FileStream fs = File.Open(
-                    TestContext.CurrentContext.TestDirectory + @"\resources\142e3871-c43f-49eb-960c-fc505bd3b91b.drw",
+                    Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", "142e3871-c43f-49eb-960c-fc505bd3b91b.drw"),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
@@ -237,6 +237,7 @@ namespace Tests
                     {
                         fs.Seek(0, SeekOrigin.Begin);
                         var hash1 = md5.ComputeHash(fs);
+                        task.Result.Seek(0, SeekOrigin.Begin);
                         var hash2 = md5.ComputeHash(task.Result);
                         Assert.AreEqual(hash1, hash2, "Downloaded and uploaded image does not match");
                     }

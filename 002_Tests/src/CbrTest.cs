@@ -21,8 +21,8 @@ namespace Tests
         {
             // The case base and the storage client are built once, and every retrieval in this
             // fixture shares them.
-            cbr = new Cbr(new MongoCB("mongodb://cbruser:<database-password>@casebase.documents.example:10255/?ssl=true&replicaSet=globaldb"), 
-                new AzureBlobStorage("DefaultEndpointsProtocol=https;AccountName=samplestorage;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net"));
+            cbr = new Cbr(new MongoCB("mongodb://127.0.0.1:27017"), 
+                new AzureBlobStorage("UseDevelopmentStorage=true"));
         }
 
         [Test]

@@ -20,9 +20,9 @@ namespace Tests
         [OneTimeSetUp]
         public void Setup()
         {
-            // The connection string targets a local emulator over SSL; every test here fails if
+            // The connection string targets the local MongoDB stand-in; every test here fails if
             // nothing listens on that port.
-            caseBase = new MongoCB(@"mongodb://localhost:<password>@localhost:10255/admin?ssl=true");
+            caseBase = new MongoCB(@"mongodb://127.0.0.1:27017");
         }
 
         [Test]
@@ -69,7 +69,7 @@ namespace Tests
             {
                 var guid = System.Guid.NewGuid().ToString();
                 guids.Add(guid);
-                Solution s = new Solution(KitchenShape.TWO_WALL) { Guid = guid };
+                Solution s = new Solution(KitchenShape.TWO_WALL) { Guid = guid, Edges = new List<Edge> { new Edge(), new Edge() } };
 
                 tasks[i] = caseBase.StoreAsync(s);
             }
@@ -116,7 +116,7 @@ namespace Tests
         public async Task TestGetSolutionAsync()
         {
             string guid = System.Guid.NewGuid().ToString();
-            await caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid });
+            await caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid, Edges = new List<Edge> { new Edge() } });
             var s = await caseBase.GetSolutionAsync(guid);
             Assert.AreEqual(guid, s.Guid);
             await caseBase.DeleteAsync(guid);
@@ -137,19 +137,19 @@ namespace Tests
                 guids.Add(guid);
                 if (i < 4)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.ONE_WALL) { Guid = guid, Edges = new List<Edge> { new Edge() } }));
                 }
                 else if (i < 7)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.U) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.U) { Guid = guid, Edges = new List<Edge> { new Edge(), new Edge(), new Edge() } }));
                 }
                 else if (i < 9)
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.G) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.G) { Guid = guid, Edges = new List<Edge> { new Edge(), new Edge(), new Edge(), new Edge() } }));
                 }
                 else
                 {
-                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.L) { Guid = guid }));
+                    tasks.Add(caseBase.StoreAsync(new Solution(KitchenShape.L) { Guid = guid, Edges = new List<Edge> { new Edge(), new Edge() } }));
                 }
             }
             await Task.WhenAll(tasks);
