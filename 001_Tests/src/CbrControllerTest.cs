@@ -5,7 +5,7 @@ using System.IO;
 using System.Net;
 using KitchenCBR;
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Tests
 {
@@ -158,12 +158,17 @@ namespace Tests
         [Test]
         public void TestRetrieveOneWall()
         {
+            // The one-wall resource solution is put in the case base first, for retrieval to find.
+            string guid = "142e3871-c43f-49eb-960c-fc505bd3b91b";
+            RestRequest requestPut = new RestRequest("solutions/" + guid, Method.PUT);
+            requestPut.AddParameter("application/json", File.ReadAllText(Path.Combine(TestContext.CurrentContext.TestDirectory, "resources", guid + ".json")), ParameterType.RequestBody);
+            Assert.AreEqual(HttpStatusCode.Created, client.Execute(requestPut).StatusCode);
+
             //Test retrieve
             Problem problem = new Problem();
             problem.Shape = KitchenShape.ONE_WALL;
             problem.Walls = new List<Wall>();
-            // A single wall with the kitchen shape left Unknown. This checks that retrieval
-            // accepts a minimal problem rather than ranking actual matches.
+            // A single empty wall, 4000 long, that the stored solution fits.
             problem.Walls.Add(new Wall(0, 0, 4000, 2400));
 
             // k=5 asks for up to five similar cases. The service may return fewer if fewer cases
@@ -176,9 +181,11 @@ namespace Tests
 
             Assert.AreEqual(HttpStatusCode.OK, responseRetrieve.StatusCode);
 
-            // The body must parse as a list of id and similarity pairs. Malformed JSON throws here
-            // and fails the test even when the status was OK.
-            List<KeyValuePair<string, double>> result = JsonConvert.DeserializeObject<List<KeyValuePair<string, double>>>(responseRetrieve.Content);
+            // The body holds the retrieved solutions under "solutions", each with its utility.
+            List<Solution> result = JObject.Parse(responseRetrieve.Content)["solutions"].ToObject<List<Solution>>();
+            Assert.IsTrue(result.Exists(s => s.Guid == guid && s.Utility > 0), "The stored solution was not retrieved");
+
+            Assert.AreEqual(HttpStatusCode.OK, client.Execute(new RestRequest("solutions/" + guid, Method.DELETE)).StatusCode);
         }
     }
 }

@@ -25,7 +25,8 @@ namespace Autoplanning.Web
         // This method gets called by the runtime. Use this method to add services to the container.
         public void ConfigureServices(IServiceCollection services)
         {
-            services.AddMvc()
+            services.AddMvc(options => options.EnableEndpointRouting = false)
+                .AddNewtonsoftJson()
                 .SetCompatibilityVersion(CompatibilityVersion.Version_2_2);
 
             services.AddSingleton<IStorage>(new AzureBlobStorage(Configuration.GetConnectionString("storage:storageUri")));

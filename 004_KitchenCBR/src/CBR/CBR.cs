@@ -76,9 +76,9 @@ namespace KitchenCBR.CBR
                 List<Solution> cases;
                 try
                 {
-                    // Blocks on the async query; a fault arrives wrapped in AggregateException, so
-                    // this IOException catch never sees it.
-                    cases = cb.FindAllAsync(s => s.Shape == problem.Shape).Result;
+                    // Blocks on the async query; GetResult rethrows a fault unwrapped, so an
+                    // IOException reaches this catch and the caller.
+                    cases = cb.FindAllAsync(s => s.Shape == problem.Shape).GetAwaiter().GetResult();
                 }
                 catch (IOException)
                 {
