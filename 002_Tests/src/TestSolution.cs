@@ -121,6 +121,20 @@ namespace Tests
         }
 
         [Test]
+        public void TestValidate()
+        {
+            // An edge count that the shape does not have is refused; otherwise each edge's width
+            // is set from its parts.
+            var edge = new Edge() { Parts = new List<Part> { new Part(0, 0, 600, 900, 600) } };
+            var solution = new Solution(KitchenShape.L) { Edges = new List<Edge> { edge } };
+            Assert.Throws<InvalidOperationException>(() => solution.Validate());
+
+            solution.Shape = KitchenShape.ONE_WALL;
+            solution.Validate();
+            Assert.AreEqual(600, edge.Width);
+        }
+
+        [Test]
         public void TestGetWorkCenterInvalidState()
         {
             // Null Edges, a null edge, an edge with no appliance list, or a null appliance each
