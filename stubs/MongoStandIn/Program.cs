@@ -112,7 +112,8 @@ class Program
     static BsonDocument Command(BsonDocument command)
     {
         string name = command.GetElement(0).Name;
-        if (name == "isMaster" || name == "ismaster" || name == "hello") return Handshake(0);
+        // The driver's monitor repeats the handshake over OP_MSG.
+        if (name == "isMaster") return Handshake(0);
         if (name != "find" && name != "update" && name != "delete") return new BsonDocument("ok", 1);
 
         string ns = command["$db"].AsString + "." + command[0].AsString;
