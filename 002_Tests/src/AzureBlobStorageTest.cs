@@ -28,6 +28,13 @@ namespace Tests
         }
 
         [Test]
+        public void TestUnparsableConnectionString()
+        {
+            var e = Assert.Throws<ArgumentException>(() => new AzureBlobStorage("AccountName=a;AccountKey=secret"));
+            StringAssert.DoesNotContain("secret", e.Message);
+        }
+
+        [Test]
         public async Task TestStorePrvwAsync()
         {
             Task task = null;

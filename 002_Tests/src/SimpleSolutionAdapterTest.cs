@@ -81,6 +81,13 @@ namespace Tests
             Assert.False(adapter.AdaptOneWallSolution(wall, edge));
         }
 
+        [Test]
+        public void TestAdaptLSolutionWithOneWall()
+        {
+            var problem = new Problem() { Shape = KitchenShape.L, Walls = new List<Wall>() { wall } };
+            Assert.False(adapter.AdaptLSolution(problem, new Solution(KitchenShape.L) { Edges = new List<Edge>() { edge, edge } }));
+        }
+
         [TearDown]
         public void TearDown()
         {

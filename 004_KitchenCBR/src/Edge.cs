@@ -226,7 +226,7 @@ namespace KitchenCBR
                         Convert.ToInt32(part.Height)
                     );
 
-                region.Union(new Region(rectangle));
+                region.Union(rectangle);
             }
 
             return region;

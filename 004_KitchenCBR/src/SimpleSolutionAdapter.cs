@@ -64,8 +64,7 @@ namespace KitchenCBR
             Wall wall1, wall2;
             Edge edge1, edge2;
 
-            // An indexer on a list throws ArgumentOutOfRangeException, which neither of these
-            // handlers catches.
+            // Too few walls or edges make the list indexer throw ArgumentOutOfRangeException.
             try
             {
                 wall1 = problem.Walls[0];
@@ -74,7 +73,7 @@ namespace KitchenCBR
                 edge1 = solution.Edges[0];
                 edge2 = solution.Edges[1];
             }
-            catch (System.IndexOutOfRangeException e)
+            catch (System.ArgumentOutOfRangeException e)
             {
                 Debug.WriteLine(e.Message);
                 return false;

@@ -125,10 +125,10 @@ namespace KitchenCBR
             foreach(Part p in Parts)
             {
                 RectangleF r = new RectangleF((float) p.XPos, (float) p.YPos, (float) p.Width, (float) p.Height);
-                blockedSpace.Union(new Region(r));
+                blockedSpace.Union(r);
             }
 
-            Region wallSpace = new Region(new RectangleF(0, 0, (float) Width, (float) Height));
+            using Region wallSpace = new Region(new RectangleF(0, 0, (float) Width, (float) Height));
 
             blockedSpace.Intersect(wallSpace);
 
@@ -144,7 +144,9 @@ namespace KitchenCBR
         {
             Region availableSpace = new Region(new RectangleF(0, 0, (float) Width, (float) Height));
 
-            foreach (RectangleF r in GetBlockedRegion().GetRegionScans(new System.Drawing.Drawing2D.Matrix()))
+            using Region blockedSpace = GetBlockedRegion();
+            using System.Drawing.Drawing2D.Matrix identity = new System.Drawing.Drawing2D.Matrix();
+            foreach (RectangleF r in blockedSpace.GetRegionScans(identity))
                 availableSpace.Xor(r);
 
             return availableSpace;

@@ -204,7 +204,7 @@ namespace KitchenCBR.CBR
                 wall = problem.Walls[0];
                 edge = solution.Edges[0];
             }
-            catch (IndexOutOfRangeException exception)
+            catch (ArgumentOutOfRangeException exception)
             {
                 Debug.WriteLine(exception.Message);
                 return 0;
@@ -263,8 +263,8 @@ namespace KitchenCBR.CBR
         private double EdgeUtility(Wall wall, Edge edge)
         {
             // Usage
-            Region regionOfKitchen = edge.GetUsedRegion();
-            Region regionOfWallSpace = wall.GetAvailableRegion();
+            using Region regionOfKitchen = edge.GetUsedRegion();
+            using Region regionOfWallSpace = wall.GetAvailableRegion();
             // Intersect changes regionOfKitchen in place, leaving only the part of the edge that
             // lies on available wall space.
             regionOfKitchen.Intersect(regionOfWallSpace);
@@ -278,8 +278,8 @@ namespace KitchenCBR.CBR
 
         private double ComputeIntersectionArea(Wall wall, Edge edge)
         {
-            Region blockedRegion = wall.GetBlockedRegion();
-            Region usedRegion = edge.GetUsedRegion();
+            using Region blockedRegion = wall.GetBlockedRegion();
+            using Region usedRegion = edge.GetUsedRegion();
             // Modifies the region returned by the wall; it is used only for this calculation.
             blockedRegion.Intersect(usedRegion);
             return ComputeRegionArea(blockedRegion);
@@ -290,7 +290,8 @@ namespace KitchenCBR.CBR
             float area = 0;
             // An identity matrix means the scans are read in the region's own coordinates; the
             // non-overlapping rectangles sum to the area.
-            RectangleF[] scans = r.GetRegionScans(new System.Drawing.Drawing2D.Matrix());
+            using System.Drawing.Drawing2D.Matrix identity = new System.Drawing.Drawing2D.Matrix();
+            RectangleF[] scans = r.GetRegionScans(identity);
             scans.ToList().ForEach(rect => area += rect.Width * rect.Height);
             return area;
         }

@@ -22,11 +22,11 @@ namespace KitchenCBR.Storage
         public AzureBlobStorage(string connectionString)
         {
              // An unparsable connection string fails here at construction rather than on the first
-             // request; the message includes the full string.
+             // request; the message leaves the string out, since it may hold the account key.
              if (CloudStorageAccount.TryParse(connectionString, out CloudStorageAccount account)) {
                 client = account.CreateCloudBlobClient();
             } else {
-                throw new ArgumentException("A client could not be initialized with this connectionstring: " + connectionString);
+                throw new ArgumentException("A client could not be initialized with this connectionstring.");
             }
         }  
 
