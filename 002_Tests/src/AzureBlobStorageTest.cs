@@ -201,10 +201,10 @@ namespace Tests
                     var ms = new MemoryStream();
                     fs.Seek(0, SeekOrigin.Begin);
                     await fs.CopyToAsync(ms);
-                    await storage.StorePrvwAsync(ms, "delete-me.drw");
+                    await storage.StoreDrwAsync(ms, "delete-me.drw");
                 }
 
-                task = storage.DelPrvwAsync("delete-me.drw");
+                task = storage.DelDrwAsync("delete-me.drw");
                 task.Wait();
 
                 Assert.IsTrue(task.IsCompletedSuccessfully,
@@ -233,8 +233,8 @@ namespace Tests
                 {
                     fs.Seek(0, SeekOrigin.Begin);
                     await fs.CopyToAsync(ms);
-                    await storage.StorePrvwAsync(ms, "download-me.drw");
-                    task = storage.GetPrvwAsync("download-me.drw");
+                    await storage.StoreDrwAsync(ms, "download-me.drw");
+                    task = storage.GetDrwAsync("download-me.drw");
                     task.Wait();
 
                     Assert.IsTrue(task.IsCompletedSuccessfully,
@@ -249,7 +249,7 @@ namespace Tests
                         Assert.AreEqual(hash1, hash2, "Downloaded and uploaded image does not match");
                     }
 
-                    await storage.DelPrvwAsync("download-me.drw");
+                    await storage.DelDrwAsync("download-me.drw");
                 }
             }
             catch (Exception e)

@@ -42,13 +42,16 @@ namespace Tests
                     new Wall(0, 0, 4000, 2400)
                 }
             };
+            var solution = OneWall(System.Guid.NewGuid().ToString(), 3000);
+            cbr.RetainAsync(solution, new MemoryStream(), new MemoryStream()).Wait();
             // The most cases requested from the retrieval.
             int k = 10;
             var result = cbr.RetrieveK(problem, k);
-            
-            // The result is required to hold fewer cases than were requested.
-            Assert.IsTrue(result.Count < k);
-            Assert.IsTrue(result.Count == 0, "Should find at least one solution");
+            cbr.ForgetAsync(solution.Guid).Wait();
+
+            // The result holds no more cases than were requested.
+            Assert.IsTrue(result.Count <= k);
+            Assert.IsTrue(result.Count > 0, "Should find at least one solution");
         }
 
         [Test]

@@ -182,8 +182,7 @@ namespace Tests
 
             Assert.AreEqual(0, wallArea);
 
-            // Moving the part to x = 3800 leaves only 200 of its width on the wall; the
-            // accumulated area must differ from 200 * 1000.
+            // Moving the part to x = 3800 leaves only 200 of its width on the wall, 200 * 2100.
             wall.Parts[0].XPos = 3800;
             region = wall.GetBlockedRegion();
             regionSplit = region.GetRegionScans(new System.Drawing.Drawing2D.Matrix());
@@ -195,9 +194,9 @@ namespace Tests
 
             // Accumulation continues from the previous total, which was asserted to be zero, so
             // wallArea holds only the second measurement.
-            float unexpected = 200 * 1000;
+            float expected = 200 * 2100;
 
-            Assert.AreNotEqual(unexpected, wallArea);
+            Assert.AreEqual(expected, wallArea);
         }
 
         [Test]
