@@ -97,7 +97,7 @@ namespace Autoplanning.Web.Controllers
                 return StatusCode(500, "An error occured when uploading file to the storage.");
             }
 
-            return Created(Request.Host.ToUriComponent() + "/previews/" + guid, null);
+            return Created(Request.Scheme + "://" + Request.Host.ToUriComponent() + "/previews/" + guid, null);
         }
 
         /// <summary>

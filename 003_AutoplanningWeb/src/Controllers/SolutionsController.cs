@@ -114,7 +114,7 @@ namespace Autoplanning.Web.Controllers
                 return StatusCode(500);
             }
 
-            return Created(Request.Host.ToUriComponent() + "/solutions/" + guid, null);
+            return Created(Request.Scheme + "://" + Request.Host.ToUriComponent() + "/solutions/" + guid, null);
         }
     }
 }

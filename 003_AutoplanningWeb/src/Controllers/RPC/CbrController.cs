@@ -129,11 +129,10 @@ namespace Autoplanning.Web.Controllers.RPC
                     switch (file.ContentType)
                     {
                         case "application/json":
-                            var reader = new StreamReader(file.OpenReadStream());
                             // A json part holding the literal null yields a null solution, which
                             // is passed on to RetainAsync unchanged.
-                            solution = JsonConvert.DeserializeObject<Solution>(reader.ReadToEnd());
-                            reader.Dispose();
+                            using (var reader = new StreamReader(file.OpenReadStream()))
+                                solution = JsonConvert.DeserializeObject<Solution>(reader.ReadToEnd());
                             break;
                         case "application/octet-stream":
                             await file.CopyToAsync(drwStream);
@@ -148,7 +147,7 @@ namespace Autoplanning.Web.Controllers.RPC
                 // here; whatever reads them must seek to zero first.
                 await cbr.RetainAsync(solution, prvwStream, drwStream);
             }
-            catch (JsonSerializationException e)
+            catch (JsonException e)
             {
                 logger.LogError(e, e.Message);
                 return StatusCode(500, e.Message);
